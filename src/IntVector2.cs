@@ -1,0 +1,16 @@
+using UnityEngine;
+
+/// <summary>
+/// Mutable pair of grid coordinates.
+/// </summary>
+public class IntVector2
+{
+    public int x;
+    public int y;
+
+    public IntVector2(int x, int y)
+    {
+        this.x = x;
+        this.y = y;
+    }
+}
