@@ -75,7 +75,7 @@ public class Backend : UnityEngine.Object
 	private Socket createConnect(string IP_Address, int port)
 	{
 		
-		Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+		socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 		
 		SocketAsyncEventArgs socketEventArg = new SocketAsyncEventArgs();
 		
@@ -83,7 +83,7 @@ public class Backend : UnityEngine.Object
 		
 		socketEventArg.Completed += new EventHandler<SocketAsyncEventArgs>(onConnectCompleted);
 		
-		socket.ConnectAsync(socketEventArg);
+		if (!socket.ConnectAsync(socketEventArg)) onConnectCompleted(socket, socketEventArg);
 		
 		return socket;
 	}
@@ -132,7 +132,7 @@ public class Backend : UnityEngine.Object
 				
 				socketEventArg.Completed += new EventHandler<SocketAsyncEventArgs>(onSendCompleted);
 				
-				socket.SendAsync(socketEventArg);
+				if (!socket.SendAsync(socketEventArg)) onSendCompleted(socket, socketEventArg);
 
 				
 			}
@@ -195,14 +195,13 @@ public class Backend : UnityEngine.Object
 		{
 			this.print("startReceiving willRaiseEvent");
 		}
+		else onReceiveCompleted(socket, socketEventArg);
 		
 	}
 	
 	private void onReceiveCompleted(object sender, SocketAsyncEventArgs e)
 	{
 		print("onReceiveCompleted:");
-		
-		startReceiving();
 		
 		if ((e.SocketError == SocketError.Success) && e.BytesTransferred > 0) {
 			
@@ -227,6 +226,7 @@ public class Backend : UnityEngine.Object
 			doOnReceivingError();
 		}
 		
+		startReceiving();
 	}
 	
 	void onMessageRecived(string msg)

@@ -84,9 +84,7 @@ public class Game : MonoBehaviour {
 		canClick = this.isPlayerStep = !isMultiplayer ? true : isPlayerStep;
 		stepTimeOut = STEP_TIME;
 
-		// StopCoroutine with a new enumerator does not stop a timer that is already running. The
-		// StopAllCoroutines call in stop() is what ends the old one.
-		StopCoroutine(onTimeUpdate());
+		StopAllCoroutines();
 		
 		playerVO.livePercent = 100;
 		enemyVO.livePercent = 100;
