@@ -7,18 +7,42 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Starts the game as the example host does, on the simulated clock.</summary>
+/// <summary>Starts the game as the example host does, on the simulated clock, with the server stand-in on loopback.</summary>
 public static class Play
 {
-    public static Main start()
+    public static GameServer server = new GameServer { turnSeconds = 3 };
+
+    static Play()
+    {
+        server.start();
+    }
+
+    /// <summary>A new device: its own id and its own PlayerPrefs file.</summary>
+    public static void newDevice()
     {
         PlayerPrefs.path = Path.GetTempFileName();
+        SystemInfo.deviceUniqueIdentifier = Guid.NewGuid().ToString();
         Main.isLocal = true;
         UnityEngine.Random.InitState(1);
+    }
+
+    /// <summary>Builds the scene on a new device and waits for the profile from the server.</summary>
+    public static Main start()
+    {
+        newDevice();
         Main main = Scene.build();
-        waitFor(() => shows("alertDialog"));
-        Assert.True(Scene.press("alertOk"));
+        waitFor(() => main.userVO != null && main.userVO.id > 0);
         return main;
+    }
+
+    /// <summary>The game asks for a game and waits; the peer asks and the game starts, the player moving first.</summary>
+    public static void startMultiplayer(Peer peer)
+    {
+        Assert.True(Scene.press("multiplayer"));
+        waitFor(() => shows("waitOpponentDialog"));
+        peer.send("{\"do\":1,\"grid\":\"" + new string('0', 80) + "\"}");
+        Assert.Equal(1, peer.read(1).GetProperty("result").GetInt32());
+        waitFor(() => Scene.main.game.isPlaying && Scene.main.game.isPlayerStep);
     }
 
     /// <summary>Runs frames until the condition holds, with real time for the network.</summary>
