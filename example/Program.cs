@@ -38,6 +38,7 @@ while (!lines.IsCompleted)
                     break;
                 case "tap": Scene.tap(int.Parse(words[1]), int.Parse(words[2])); break;
                 case "drag": Scene.drag(words[1], int.Parse(words[2]), int.Parse(words[3])); break;
+                case "vk": Scene.main.vkLogin(int.Parse(words[1]), words[2], words[3]); break;
                 case "wait": Scene.wait(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture)); break;
                 case "look": Console.Write(Scene.look()); break;
                 default: Console.WriteLine("unknown command: " + line); break;

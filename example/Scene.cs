@@ -33,15 +33,17 @@ public static class Scene
         startPanel.countPlayersOnline = text(start, "countPlayersOnline");
         button(start, "single", main.startGame);
         button(start, "multiplayer", main.startMultiplayerGameClick);
+        button(start, "shop", main.shopClick);
         button(start, "rating", dialogs.showRatingDialog);
         button(start, "buyMoney", dialogs.showBuyMoneyDialog);
         startPanel.dayIncMoneyGroup = child(start, "dayIncMoneyGroup");
         startPanel.freeMoneyDayText = text(startPanel.dayIncMoneyGroup, "freeMoneyDayText");
-        startPanel.freeMoneyDayButton = button(startPanel.dayIncMoneyGroup, "freeMoneyDayButton", null);
+        startPanel.freeMoneyDayButton = button(startPanel.dayIncMoneyGroup, "freeMoneyDayButton", () => main.freeMoneyClick(Const.ACTION.GET_FREE_MONEY_DAY));
         startPanel.regularIncMoneyGroup = child(start, "regularIncMoneyGroup");
         startPanel.freeMoneyRegularText = text(startPanel.regularIncMoneyGroup, "freeMoneyRegularText");
-        startPanel.freeMoneyRegularButton = button(startPanel.regularIncMoneyGroup, "freeMoneyRegularButton", null);
+        startPanel.freeMoneyRegularButton = button(startPanel.regularIncMoneyGroup, "freeMoneyRegularButton", () => main.freeMoneyClick(Const.ACTION.GET_FREE_MONEY_REGULAR));
         startPanel.adIncMoneyGroup = child(start, "adIncMoneyGroup");
+        button(startPanel.adIncMoneyGroup, "offer", main.checkOfferClick);
         startPanel.vkButton = button(start, "vkButton", null);
 
         GameObject gameScreen = new GameObject("game");
@@ -84,7 +86,7 @@ public static class Scene
         dialogs.winDialog = dialog("winDialog");
         dialogs.winDialogCaption = text(dialogs.winDialog, "winDialogCaption", "Победа!");
         dialogs.winDialogMultiplayerCaption = text(dialogs.winDialog, "winDialogMultiplayerCaption", "в сетевой игре").gameObject;
-        dialogs.winDialogBtnRateAndTellFriendsCaption = text(button(dialogs.winDialog, "rateAndTellFriends", null).gameObject, "winDialogBtnRateAndTellFriendsCaption");
+        dialogs.winDialogBtnRateAndTellFriendsCaption = text(button(dialogs.winDialog, "rateAndTellFriends", main.rateAndTellFriendsClick).gameObject, "winDialogBtnRateAndTellFriendsCaption");
         closeButton(dialogs.winDialog, "winOk");
         dialogs.loseDialog = dialog("loseDialog");
         dialogs.loseBtnTryAgain = button(dialogs.loseDialog, "tryAgain", dialogs.loseBtnTryAgainClick).gameObject;
@@ -96,8 +98,14 @@ public static class Scene
         dialogs.waitOpponentDialogText = text(dialogs.waitOpponentDialog, "waitOpponentDialogText");
         closeButton(dialogs.waitOpponentDialog, "waitCancel");
         dialogs.buyMoneyDialog = dialog("buyMoneyDialog");
+        buyButton(dialogs.buyMoneyDialog, "buyMoney600", Const.BUY.MONEY_600);
+        buyButton(dialogs.buyMoneyDialog, "buyMoney3000", Const.BUY.MONEY_3000);
+        buyButton(dialogs.buyMoneyDialog, "buyMoney15000", Const.BUY.MONEY_15000);
         closeButton(dialogs.buyMoneyDialog, "buyMoneyClose");
         dialogs.shopDialog = dialog("shopDialog");
+        buyButton(dialogs.shopDialog, "buyGrenade", Const.BUY.GRENADE);
+        buyButton(dialogs.shopDialog, "buyDinamite", Const.BUY.DINAMITE);
+        buyButton(dialogs.shopDialog, "buyIncLife", Const.BUY.INC_LIFE);
         closeButton(dialogs.shopDialog, "shopClose");
         dialogs.ratingDialog = dialog("ratingDialog");
         closeButton(dialogs.ratingDialog, "ratingClose");
@@ -148,6 +156,11 @@ public static class Scene
         Button result = child(parent, name).AddComponent<Button>();
         result.onClick = onClick;
         return result;
+    }
+
+    private static void buyButton(GameObject parent, string name, int type)
+    {
+        button(parent, name, () => main.buyClick(type));
     }
 
     private static Button closeButton(GameObject parent, string name)

@@ -279,7 +279,7 @@ public class HTTPCommandCheckCompleteOffer : Command
 
 		isLock = true;
 
-		string url = "http://game.example/app_bubble/lead.php?r=";
+		string url = (Main.isLocal ? "http://127.0.0.1:8001" : "http://game.example") + "/app_bubble/lead.php?r=";
 		
 		url = url + Time.time + "&do=1&user_id="+userId+"&vk_uid="+vk_uid;
 		

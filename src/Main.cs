@@ -18,6 +18,8 @@ public class Main : MonoBehaviour {
 	public StartPanel startPanel;
 	public UserVO userVO;
 
+	private const string STORE_URL = "https://play.google.com/store/apps/details?id=com.example.bombs";
+
 	private Backend backend;
 
 	void Start () {
@@ -139,6 +141,74 @@ public class Main : MonoBehaviour {
 		new CommandStep(delegate(Command command) {
 			game.onMultiplayerStepComplete((CommandStep)command);
 		}, onCommandError, stepVO).execute();
+	}
+
+	public void shopClick() {
+		Dialogs.instance.showShopDialog(getUserProfileById);
+	}
+
+	/// <summary>
+	/// An item for money from the shop, or a money pack; a refusal opens the need-more-money dialog.
+	/// </summary>
+	public void buyClick(int type) {
+		new CommandBuy(userVO, type, delegate(Command command) {
+			if(((CommandBuy)command).result) {
+				onProfile(command);
+			} else {
+				Dialogs.instance.showNeedMoreMoneyDialog();
+			}
+		}, onCommandError).execute();
+	}
+
+	/// <summary>
+	/// The daily or the regular bonus (Const.ACTION); one asked too early is refused.
+	/// </summary>
+	public void freeMoneyClick(int type) {
+		new CommandAction(delegate(Command command) {
+			CommandAction action = (CommandAction)command;
+			if(!action.result) {
+				Dialogs.instance.alert("Бонус ещё не готов");
+				return;
+			}
+			userVO.money += action.incMoney;
+			if(type == Const.ACTION.GET_FREE_MONEY_DAY) {
+				userVO.freeMoneyDaySeconds = action.nextSeconds;
+			} else {
+				userVO.freeMoneyRegularSeconds = action.nextSeconds;
+			}
+			userVO.change();
+		}, onCommandError, type).execute();
+	}
+
+	/// <summary>
+	/// Until rated, opens the game's store page and remembers that; after that, shares the score.
+	/// </summary>
+	public void rateAndTellFriendsClick() {
+		if(!Storage.isRate) {
+			Storage.isRate = true;
+			Storage.save();
+			Application.OpenURL(STORE_URL);
+		} else {
+			Application.OpenURL("https://vk.com/share.php?url=" + STORE_URL + "&comment=" + game.getTellToFriendsValue());
+		}
+	}
+
+	/// <summary>
+	/// Called by the VK platform once it has signed the player in.
+	/// </summary>
+	public void vkLogin(int uid, string firstName, string lastName) {
+		userVO.vkUID = uid;
+		new CommandVKLogin(null, onCommandError, uid, firstName, lastName).execute();
+	}
+
+	public void checkOfferClick() {
+		new HTTPCommandCheckCompleteOffer(userVO.id, userVO.vkUID, delegate(Command command) {
+			if(((HTTPCommandCheckCompleteOffer)command).result) {
+				getUserProfileById();
+			} else {
+				Dialogs.instance.alert("Задание ещё не выполнено");
+			}
+		}, onCommandError).execute();
 	}
 
 	public void exitGameClick() {

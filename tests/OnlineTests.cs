@@ -94,6 +94,7 @@ public class OnlineTests
 
         // A step sent off turn waits for an answer that never comes; the opponent's step still gets through.
         main.sendMultiplayerStep(new StepVO(0, 0, 0, new List<int> { 1 }, null));
+        Thread.Sleep(200);
         int[] before = main.grid.saveToArray();
         Bomb target = main.grid.findRandomOneColorBombs()[0];
         string ones = new string('1', 80);

@@ -17,6 +17,7 @@ public class Peer
         reader = new StreamReader(stream);
         send("{\"do\":0,\"deviceId\":\"" + Guid.NewGuid() + "\"}");
         read(0);
+        Play.open.Add(this);
     }
 
     public void send(string json)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using UnityEngine;
@@ -11,6 +12,8 @@ using Xunit;
 public static class Play
 {
     public static GameServer server = new GameServer { turnSeconds = 3 };
+    /// <summary>The games and peers of the run, kept with their connections open until it ends.</summary>
+    public static List<object> open = new List<object>();
 
     static Play()
     {
@@ -20,6 +23,14 @@ public static class Play
     /// <summary>A new device: its own id and its own PlayerPrefs file.</summary>
     public static void newDevice()
     {
+        open.Add(Scene.main);
+        // Answers still on their way to the last test's game land there, not in the next one.
+        DateTime end = DateTime.Now.AddMilliseconds(200);
+        while (Scene.main != null && DateTime.Now < end)
+        {
+            Scene.frame();
+            Thread.Sleep(1);
+        }
         PlayerPrefs.path = Path.GetTempFileName();
         SystemInfo.deviceUniqueIdentifier = Guid.NewGuid().ToString();
         Main.isLocal = true;
@@ -43,6 +54,7 @@ public static class Play
         peer.send("{\"do\":1,\"grid\":\"" + new string('0', 80) + "\"}");
         Assert.Equal(1, peer.read(1).GetProperty("result").GetInt32());
         waitFor(() => Scene.main.game.isPlaying && Scene.main.game.isPlayerStep);
+        Scene.wait(1.1f);
     }
 
     /// <summary>Runs frames until the condition holds, with real time for the network.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the game's TCP server (a game's server is not rebuilt): it keeps everything in
 // memory and answers the messages that the game's commands send, one JSON object then '^' and a
 // newline each. An answer carries the command's "do"; a message of its own a negative one.
+// Beside it, a stand-in for the game's web server answers lead.php, the offer check.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,8 +54,14 @@ public class GameServer
     public double turnSeconds = 10;
     public int dayBonusSeconds = 86400;
     public int regularBonusSeconds = 3600;
+    private static readonly int[] prices = { 100, 150, 120 };
+    private const int DAY_BONUS_MONEY = 300;
+    private const int REGULAR_BONUS_MONEY = 50;
+    private const int OFFER_MONEY = 200;
+    private readonly HashSet<int> offersDone = new HashSet<int>();
 
     private TcpListener listener;
+    private HttpListener web;
     private readonly Dictionary<string, Profile> profiles = new Dictionary<string, Profile>();
     private readonly List<Player> players = new List<Player>();
     private readonly List<Game> games = new List<Game>();
@@ -66,12 +73,45 @@ public class GameServer
         new Thread(watchTurns) { IsBackground = true }.Start();
     }
 
-    /// <summary>Listens on 127.0.0.1, port 8000 for the game.</summary>
+    /// <summary>Listens on 127.0.0.1, port 8000 for the game; lead.php on port 8001.</summary>
     public void start(int port = 8000)
     {
         listener = new TcpListener(IPAddress.Loopback, port);
         listener.Start();
         new Thread(accept) { IsBackground = true }.Start(listener);
+        if (web == null)
+        {
+            web = new HttpListener();
+            web.Prefixes.Add("http://127.0.0.1:" + (port + 1) + "/app_bubble/");
+            web.Start();
+            new Thread(answerOffers) { IsBackground = true }.Start();
+        }
+    }
+
+    /// <summary>The offer service behind lead.php: only a test's own call marks a user's offer done.</summary>
+    public void completeOffer(int userId)
+    {
+        lock (this) offersDone.Add(userId);
+    }
+
+    /// <summary>lead.php: result 1 once for a user whose offer is done, and the offer's money added.</summary>
+    private void answerOffers()
+    {
+        while (true)
+        {
+            HttpListenerContext context = web.GetContext();
+            int userId = int.Parse(context.Request.QueryString["user_id"]);
+            bool done;
+            lock (this)
+            {
+                done = offersDone.Remove(userId);
+                if (done)
+                    profiles.Values.First(p => p.userId == userId).money += OFFER_MONEY;
+            }
+            byte[] bytes = Encoding.UTF8.GetBytes("{\"result\":" + (done ? 1 : 0) + "}");
+            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+            context.Response.Close();
+        }
     }
 
     /// <summary>Stops listening; the connections that are open stay open.</summary>
@@ -160,6 +200,16 @@ public class GameServer
             case 8:
                 leave(player);
                 break;
+            case 6:
+                buy(player, message.GetProperty("type").GetInt32());
+                break;
+            case 7:
+                action(player, message.GetProperty("type").GetInt32());
+                break;
+            case 9:
+                player.profile.vkUID = int.Parse(str(message, "uid"));
+                player.profile.name = str(message, "firstName") + " " + str(message, "lastName");
+                break;
         }
     }
 
@@ -196,6 +246,42 @@ public class GameServer
     private void sendProfile(Player player, int doId)
     {
         send(player, profileFields(player, doId));
+    }
+
+    /// <summary>An item for its price when the money is enough; a money pack is a payment, and none is made here.</summary>
+    private void buy(Player player, int type)
+    {
+        Profile profile = player.profile;
+        bool result = type >= 1 && type <= 3 && profile.money >= prices[type - 1];
+        if (result)
+        {
+            profile.money -= prices[type - 1];
+            profile.items[type - 1]++;
+        }
+        Dictionary<string, object> answer = profileFields(player, 6);
+        answer["result"] = result ? 1 : 0;
+        send(player, answer);
+    }
+
+    /// <summary>The day (1) or the regular (2) bonus, once its countdown is over; the countdown starts again.</summary>
+    private void action(Player player, int type)
+    {
+        Profile profile = player.profile;
+        bool isDay = type == 1;
+        DateTime bonusAt = isDay ? profile.dayBonusAt : profile.regularBonusAt;
+        if (bonusAt > DateTime.Now)
+        {
+            send(player, new Dictionary<string, object> { ["do"] = 7, ["result"] = 0 });
+            return;
+        }
+        int nextSeconds = isDay ? dayBonusSeconds : regularBonusSeconds;
+        int incMoney = isDay ? DAY_BONUS_MONEY : REGULAR_BONUS_MONEY;
+        if (isDay)
+            profile.dayBonusAt = DateTime.Now.AddSeconds(nextSeconds);
+        else
+            profile.regularBonusAt = DateTime.Now.AddSeconds(nextSeconds);
+        profile.money += incMoney;
+        send(player, new Dictionary<string, object> { ["do"] = 7, ["result"] = 1, ["nextSeconds"] = nextSeconds, ["incMoney"] = incMoney });
     }
 
     /// <summary>With another player waiting, a game starts on its board and it moves first; else the asker waits.</summary>
