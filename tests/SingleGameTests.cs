@@ -30,10 +30,12 @@ public class SingleGameTests
     }
 
     [Fact]
-    public void timeoutPassesTheTurnAndTryAgainAtOnceRunsOneCountdown()
+    public void aHintNearTheEndThenTimeoutPassesTheTurnAndTryAgainAtOnceRunsOneCountdown()
     {
         Assert.True(Scene.press("single"));
-        Scene.wait(7.5f);
+        Scene.wait(5.5f);
+        Assert.Equal("нажмите на бомбочки", Play.text("hintText"));
+        Scene.wait(2);
         Assert.False(main.game.isPlayerStep);
         Assert.Equal("противник:", Play.text("stepBy"));
         for (int i = 0; i < 50000 && !Play.shows("loseDialog"); i++)
