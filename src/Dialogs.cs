@@ -103,7 +103,8 @@ public class Dialogs : MonoBehaviour {
 	}
 
 	private void openDialog(Dialog dialog, Callback.Simple closeCallback = null) {
-		// A dialog opened twice appears twice in the list. Remove only takes out the first entry.
+		// A dialog opened again while open moves to the top of the list.
+		openedDialogs.Remove(dialog);
 		openedDialogs.Add(dialog);
 		dialog.show(closeCallback);
 	}

@@ -137,8 +137,13 @@ public class ShopTests
         Assert.True(Scene.press("buyMoney"));
         Dialogs.instance.alert("!");
         Assert.True(Scene.press("alertOk"));
-        Assert.True(Play.shows("buyMoneyDialog"));
+        Assert.True(Scene.press("buyMoney600"));
+        Play.waitFor(() => Play.shows("needMoreMoneyDialog"));
+        Assert.True(Scene.press("needMoreMoneyBuy"));
         Assert.True(Scene.press("buyMoneyClose"));
+        Assert.True(Play.shows("needMoreMoneyDialog"));
+        Assert.True(Scene.press("needMoreMoneyClose"));
+        Assert.False(Play.shows("buyMoneyDialog"));
         Assert.True(Play.shows("ratingDialog"));
         Assert.True(Scene.press("ratingClose"));
         Assert.False(Play.shows("ratingDialog"));
