@@ -44,7 +44,6 @@ public static class Scene
         startPanel.freeMoneyRegularButton = button(startPanel.regularIncMoneyGroup, "freeMoneyRegularButton", () => main.freeMoneyClick(Const.ACTION.GET_FREE_MONEY_REGULAR));
         startPanel.adIncMoneyGroup = child(start, "adIncMoneyGroup");
         button(startPanel.adIncMoneyGroup, "offer", main.checkOfferClick);
-        startPanel.vkButton = button(start, "vkButton", null);
 
         GameObject gameScreen = new GameObject("game");
         Game game = main.game = gameScreen.AddComponent<Game>();
@@ -194,7 +193,7 @@ public static class Scene
     {
         GameObject found = GameObject.Find(name);
         Button button = found == null ? null : found.GetComponent<Button>();
-        if (button == null || !button.interactable || button.onClick == null)
+        if (button == null || !button.interactable)
             return false;
         button.onClick();
         return true;

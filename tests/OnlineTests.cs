@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Threading;
-using UnityEngine;
 using Xunit;
 
 public class OnlineTests

@@ -74,15 +74,15 @@ public class GameServer
     }
 
     /// <summary>Listens on 127.0.0.1, port 8000 for the game; lead.php on port 8001.</summary>
-    public void start(int port = 8000)
+    public void start()
     {
-        listener = new TcpListener(IPAddress.Loopback, port);
+        listener = new TcpListener(IPAddress.Loopback, 8000);
         listener.Start();
         new Thread(accept) { IsBackground = true }.Start(listener);
         if (web == null)
         {
             web = new HttpListener();
-            web.Prefixes.Add("http://127.0.0.1:" + (port + 1) + "/app_bubble/");
+            web.Prefixes.Add("http://127.0.0.1:8001/app_bubble/");
             web.Start();
             new Thread(answerOffers) { IsBackground = true }.Start();
         }

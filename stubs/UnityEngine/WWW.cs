@@ -16,7 +16,7 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : IDisposable
+    public class WWW
     {
         private static HttpClient http = new HttpClient();
         public string text;
