@@ -20,6 +20,10 @@ public class Backend : UnityEngine.Object
 	
 	private int bufferSize = 4096;
 	
+	private Decoder decoder = Encoding.UTF8.GetDecoder();
+	
+	private string receivedRest = string.Empty;
+	
 	public Command.CommandCompleteCallback onConnectCompleteHandler;
 	
 	public Command.CommandErrorCallback onConnectErrorHandler;
@@ -77,6 +81,10 @@ public class Backend : UnityEngine.Object
 		
 		socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 		
+		receivedRest = string.Empty;
+		
+		decoder.Reset();
+		
 		SocketAsyncEventArgs socketEventArg = new SocketAsyncEventArgs();
 		
 		socketEventArg.RemoteEndPoint = new IPEndPoint(IPAddress.Parse(IP_Address), port);
@@ -119,7 +127,7 @@ public class Backend : UnityEngine.Object
 	private void sendBytes(byte[] buffer)
 	{
 		
-		if (socket.Connected)
+		if (socket != null && socket.Connected)
 		{
 			try
 			{
@@ -139,6 +147,8 @@ public class Backend : UnityEngine.Object
 			catch
 			{
 				this.print("catch"+buffer.Length);
+				
+				doOnSendError(false);
 			}
 			
 			
@@ -152,7 +162,11 @@ public class Backend : UnityEngine.Object
 	
 	private void onSendCompleted(object sender, SocketAsyncEventArgs e)
 	{
-		if (onSendCompleteHandler != null) {
+		if (e.SocketError != SocketError.Success) {
+			
+			doOnSendError(false);
+		}
+		else if (onSendCompleteHandler != null) {
 			
 			onSendCompleteHandler();
 		}
@@ -173,7 +187,7 @@ public class Backend : UnityEngine.Object
 	
 	private void doOnReceivingError()
 	{
-		throw new Exception("Ошибка при получении данных");
+		onReciveErrorHandler(ERROR_ON_RECIVE_DATA, "Ошибка при получении данных");
 	}
 	
 	private void startReceiving()
@@ -205,7 +219,10 @@ public class Backend : UnityEngine.Object
 		
 		if ((e.SocketError == SocketError.Success) && e.BytesTransferred > 0) {
 			
-			string str = Encoding.UTF8.GetString(e.Buffer, 0, e.BytesTransferred);
+			// A message and a character may be split between reads: their start waits for the rest.
+			char[] chars = new char[decoder.GetCharCount(e.Buffer, 0, e.BytesTransferred)];
+			
+			string str = receivedRest + new string(chars, 0, decoder.GetChars(e.Buffer, 0, e.BytesTransferred, chars, 0));
 			
 			this.print("->" + str);
 			
@@ -213,7 +230,9 @@ public class Backend : UnityEngine.Object
 			{
 				string[] msgs = str.Split('\n');
 				
-				for (int i = 0; i < msgs.Length; i++)
+				receivedRest = msgs[msgs.Length - 1];
+				
+				for (int i = 0; i < msgs.Length - 1; i++)
 				{
 					onMessageRecived(msgs[i]);
 				}
@@ -224,6 +243,10 @@ public class Backend : UnityEngine.Object
 		}else
 		{
 			doOnReceivingError();
+			
+			disconnect();
+			
+			return;
 		}
 		
 		startReceiving();

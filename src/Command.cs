@@ -135,8 +135,8 @@ public abstract class BaseDoCommand : Command
 	{
 		UnityEngine.Debug.Log("response:"+text);
 
-		String str = text.Substring(0, text.Length-32);
 		try {
+			String str = text.Substring(0, text.Length-32);
 
 			JSONObject responseObject = new JSONObject(str);
 
@@ -162,6 +162,7 @@ public abstract class BaseDoCommand : Command
 	{
 		t = Time.time;
 		yield return www;
+		isLock = false;
 		t = Time.time - t;
 		// check for errors
 		if (www.error == null)
@@ -176,8 +177,6 @@ public abstract class BaseDoCommand : Command
 		
 		www.Dispose();
 		www = null;
-		
-		isLock = false;
 		
 	}
 
@@ -325,6 +324,7 @@ public class HTTPCommandCheckCompleteOffer : Command
 	public IEnumerator WaitingForResponse ( WWW www, RequestCallback callback ) 
 	{
 		yield return www;
+		isLock = false;
 
 		// check for errors
 		if (www.error == null)
@@ -338,8 +338,6 @@ public class HTTPCommandCheckCompleteOffer : Command
 		
 		www.Dispose();
 		www = null;
-		
-		isLock = false;
 		
 	}
 	
@@ -468,7 +466,7 @@ public class AsyncCommandManager
 	
 	private void onSendComplete()
 	{
-		if (currentSendCommand.isTypeSendOnly())
+		if (currentSendCommand != null && currentSendCommand.isTypeSendOnly())
 		{
 			currentSendCommand.sendComplete();
 			
@@ -532,7 +530,7 @@ public class AsyncCommandManager
 		}
 		else
 		{
-			throw new Exception("Error on load ReciveVO");
+			UnityEngine.Debug.Log("Error on load ReciveVO");
 		}
 	}
 
@@ -565,9 +563,12 @@ public class AsyncCommandManager
 	{
 		UnityEngine.Debug.Log("AsyncCommandManager.onReciveError");
 		
-		currentSendCommand.finishWithError(errorId, error);
-		
-		currentSendCommand = null;
+		if (currentSendCommand != null)
+		{
+			currentSendCommand.finishWithError(errorId, error);
+			
+			currentSendCommand = null;
+		}
 	}
 }
 

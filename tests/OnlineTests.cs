@@ -1,8 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.Json;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 public class OnlineTests
@@ -45,6 +50,64 @@ public class OnlineTests
         {
             Play.server.start();
         }
+    }
+
+    [Fact]
+    public void aClosedConnectionIsLeftAndMadeAgainAndAMessageSplitBetweenReadsArrivesWhole()
+    {
+        Play.newDevice();
+        Play.server.stop();
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 8000);
+        listener.Start();
+        try
+        {
+            Main main = Scene.build();
+            StreamReader reader;
+            acceptWithProfile(listener, out reader).Close();
+            Thread.Sleep(200);
+            Assert.True(Scene.press("multiplayer"));
+            NetworkStream stream = acceptWithProfile(listener, out reader).GetStream();
+            Assert.Equal(1, readDo(reader));
+            byte[] answer = Encoding.UTF8.GetBytes("{\"do\":1,\"result\":1,\"grid\":\"" + new string('0', 80) + "\",\"status\":2,\"opponentWin\":0,\"opponentName\":\"Иван\"}^\n");
+            int half = answer.Length - 5;
+            stream.Write(answer, 0, half);
+            Thread.Sleep(200);
+            stream.Write(answer, half, answer.Length - half);
+            Play.waitFor(() => main.game.isPlaying);
+            Assert.Equal("Иван первобум", Play.text("enemyName"));
+
+            // The server goes away while the step waits for its answer.
+            Scene.wait(1.1f);
+            Scene.tap(0, 0);
+            Assert.Equal(5, readDo(reader));
+            stream.Close();
+            Play.waitFor(() => Play.shows("alertDialog"));
+            Assert.Equal("Ошибка при получении данных", Play.text("alertDialogCaption"));
+        }
+        finally
+        {
+            listener.Stop();
+            Play.server.start();
+        }
+    }
+
+    /// <summary>Plays the server: takes the game's connection and answers its profile request.</summary>
+    private static TcpClient acceptWithProfile(TcpListener listener, out StreamReader reader)
+    {
+        Task<TcpClient> accept = listener.AcceptTcpClientAsync();
+        Play.waitFor(() => accept.IsCompleted);
+        reader = new StreamReader(accept.Result.GetStream());
+        Assert.Equal(0, readDo(reader));
+        byte[] profile = Encoding.UTF8.GetBytes("{\"do\":0,\"vkUID\":0,\"userId\":7,\"money\":400,\"win\":0,\"gameCount\":0,\"gameId\":0,\"status\":0,\"i1\":3,\"i2\":3,\"i3\":3,\"a1\":60,\"a2\":60,\"online\":1}^\n");
+        accept.Result.GetStream().Write(profile, 0, profile.Length);
+        return accept.Result;
+    }
+
+    private static int readDo(StreamReader reader)
+    {
+        Task<string> line = reader.ReadLineAsync();
+        Play.waitFor(() => line.IsCompleted);
+        return JsonDocument.Parse(line.Result.TrimEnd('^')).RootElement.GetProperty("do").GetInt32();
     }
 
     [Fact]

@@ -37,12 +37,12 @@ public static class Play
         UnityEngine.Random.InitState(1);
     }
 
-    /// <summary>Builds the scene on a new device and waits for the profile from the server.</summary>
+    /// <summary>Builds the scene on a new device and waits until the profile from the server is stored, its command done.</summary>
     public static Main start()
     {
         newDevice();
         Main main = Scene.build();
-        waitFor(() => main.userVO != null && main.userVO.id > 0);
+        waitFor(() => PlayerPrefs.GetInt("UserVO.STORAGE_MONEY", -1) >= 0);
         return main;
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 public class ShopTests
@@ -18,15 +19,18 @@ public class ShopTests
         Assert.True(Scene.press("buyGrenade"));
         Play.waitFor(() => Play.text("moneyText") == "300");
         Assert.Equal(4, main.userVO.itemGrenade);
+        // A double tap: the second answer comes when no command waits for it.
         Assert.True(Scene.press("buyDinamite"));
-        Play.waitFor(() => Play.text("moneyText") == "150");
         Assert.True(Scene.press("buyDinamite"));
-        Play.waitFor(() => Play.text("moneyText") == "0");
+        Thread.Sleep(200);
         Assert.True(Scene.press("buyIncLife"));
         Play.waitFor(() => Play.shows("needMoreMoneyDialog"));
         Assert.Equal(3, main.userVO.itemIncLife);
         Assert.True(Scene.press("needMoreMoneyBuy"));
         Assert.True(Play.shows("buyMoneyDialog"));
+        Assert.True(Scene.press("buyMoneyClose") && Scene.press("needMoreMoneyClose") && Scene.press("shopClose"));
+        Play.waitFor(() => Play.text("moneyText") == "0");
+        Assert.Equal(5, main.userVO.itemDinamite);
     }
 
     [Fact]
