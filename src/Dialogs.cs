@@ -121,7 +121,9 @@ public class Dialogs : MonoBehaviour {
 	public void waitOpponentDialog_show(Callback.Simple waitOpponentDailog_cancelCallback) {
 		waitOpponentDialogTextRandomize();
 		openDialog(_waitOpponentDialog, waitOpponentDailog_cancelCallback);
-		// The coroutine reschedules itself every 10 seconds until the dialog is no longer showing.
+		// The coroutine reschedules itself every 10 seconds until the dialog is no longer showing; one
+		// still waiting from an earlier show stops.
+		StopAllCoroutines();
 		StartCoroutine(_waitOpponentDialogTextRandomize());
 	}
 

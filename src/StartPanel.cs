@@ -40,6 +40,11 @@ public class StartPanel : MonoBehaviour {
         freeMoneyDayText.enabled = false;
     }
 
+    private void OnDestroy() {
+        UserVO.onChange -= onChangeUserVO;
+        Timer.onSecondTickCallback -= onTimer;
+    }
+
     /// <summary>
     /// Every user update restarts both countdowns from the received values.
     /// </summary>
@@ -57,7 +62,7 @@ public class StartPanel : MonoBehaviour {
         if (seconds > 0) {
             // 90 seconds shows as "1:30".
             TimeSpan t = new TimeSpan(0, 0, seconds);
-            txt.text = (t.Hours > 0 ? t.Hours.ToString() + ":" : string.Empty) + (t.Minutes > 0 ? t.Minutes.ToString() + ":" : string.Empty) + t.Seconds.ToString();
+            txt.text = t.ToString(t.Hours > 0 ? @"h\:mm\:ss" : t.Minutes > 0 ? @"m\:ss" : "%s");
         }
     }
 
