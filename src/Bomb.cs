@@ -117,7 +117,7 @@ public class Bomb : MonoBehaviour {
 	public System.Collections.Generic.List<Bomb> getShopItemBoomBomb(int shopItemId) {
 		System.Collections.Generic.List<Bomb> result = new System.Collections.Generic.List<Bomb>();
 
-		if(shopItemId == 1 || shopItemId == 2) {
+		if(shopItemId == StepVO.TYPE_GRENADE || shopItemId == StepVO.TYPE_DINAMITE) {
 			Bomb bomb = getCentreBombByShopItemBoom(shopItemId);
 			result.Add(bomb);
 			result.Add(bomb.getLeftBomb());
@@ -125,7 +125,7 @@ public class Bomb : MonoBehaviour {
 			result.Add(bomb.getUpBomb());
 			result.Add(bomb.getDownBomb());
 			
-			if(shopItemId == 2) {
+			if(shopItemId == StepVO.TYPE_DINAMITE) {
 				// The centre bomb has both left and right neighbours, so the diagonal cells are
 				// reached through them.
 				result.Add(bomb.getLeftBomb().getUpBomb());
@@ -133,7 +133,7 @@ public class Bomb : MonoBehaviour {
 				result.Add(bomb.getRightBomb().getUpBomb());
 				result.Add(bomb.getRightBomb().getDownBomb());
 			}
-		} else if(shopItemId == 3) {
+		} else if(shopItemId == StepVO.TYPE_INC_LIFE) {
 			// These are fixed coordinates, so they need a grid of at least 8 columns and 8 rows.
 			result.Add(grid.getBomb(3, 7));
 			result.Add(grid.getBomb(3, 6));

@@ -750,15 +750,15 @@ public abstract class BaseBackendSocketCommand : AsyncCommand
 		
 		userVO.status = getJsonInt(json, "status");
 		
-		userVO.itemGrenade = getJsonInt(json, "i"+1);
+		userVO.itemGrenade = getJsonInt(json, "i"+Const.BUY.GRENADE);
 		
-		userVO.itemDinamite = getJsonInt(json, "i"+2);
+		userVO.itemDinamite = getJsonInt(json, "i"+Const.BUY.DINAMITE);
 		
-		userVO.itemIncLife = getJsonInt(json, "i"+3);
+		userVO.itemIncLife = getJsonInt(json, "i"+Const.BUY.INC_LIFE);
 		
-		userVO.freeMoneyDaySeconds = getJsonInt(json, "a"+1);
+		userVO.freeMoneyDaySeconds = getJsonInt(json, "a"+Const.ACTION.GET_FREE_MONEY_DAY);
 		
-		userVO.freeMoneyRegularSeconds = getJsonInt(json, "a"+2);
+		userVO.freeMoneyRegularSeconds = getJsonInt(json, "a"+Const.ACTION.GET_FREE_MONEY_REGULAR);
 		
 		userVO.countPlayersOnline = getJsonInt(json, "online");
 		

@@ -147,7 +147,7 @@ public class Game : MonoBehaviour {
 			List<int> addedBombs;
 			// A turn is only used up when bombBoom reports that a blast happened.
 			if(grid.bombBoom(bomb, out addedBombs, cacheAddedBombs)) {
-				StepVO stepVO = new StepVO(0, bomb.xIndex, bomb.yIndex, addedBombs, grid.saveToArray());
+				StepVO stepVO = new StepVO(StepVO.TYPE_BOOM, bomb.xIndex, bomb.yIndex, addedBombs, grid.saveToArray());
 				onStepPlayer(addedBombs, stepVO);
 			}
 		}
@@ -274,10 +274,10 @@ public class Game : MonoBehaviour {
 
 		// Type 0 is a normal blast at a coordinate. Types 1 and 2 are grenade and dynamite, sent
 		// as a list of cells. Type 3 is the medkit, which changes no bombs.
-		if(command.stepVO.type == 0) {//обычный взрыв
+		if(command.stepVO.type == StepVO.TYPE_BOOM) {//обычный взрыв
 			Bomb b = grid.getBomb(command.stepVO.bombX, command.stepVO.bombY);
 			grid.bombBoom(b, out addedBombs, command.stepVO.newBombsColorIndex);
-		} else if(command.stepVO.type == 1 || command.stepVO.type == 2) {
+		} else if(command.stepVO.type == StepVO.TYPE_GRENADE || command.stepVO.type == StepVO.TYPE_DINAMITE) {
 			List<Bomb> bombs = new List<Bomb>();
 			foreach(IntVector2 item in command.stepVO.boomBombsXY) {
 				bombs.Add(grid.getBomb(item.x, item.y));
@@ -285,8 +285,8 @@ public class Game : MonoBehaviour {
 			grid.boomBombs(bombs, out addedBombs, command.stepVO.newBombsColorIndex);
 		}
 
-		if(command.stepVO.type != 0) {
-			if(command.stepVO.type == 3) {
+		if(command.stepVO.type != StepVO.TYPE_BOOM) {
+			if(command.stepVO.type == StepVO.TYPE_INC_LIFE) {
 				Utils.vibrate();
 			}
 			
@@ -391,15 +391,15 @@ public class Game : MonoBehaviour {
 	}
 
 	public void grenadeClick() {
-		beginDragShopItem(grenadePrefab, 1, userVO.itemGrenade);
+		beginDragShopItem(grenadePrefab, StepVO.TYPE_GRENADE, userVO.itemGrenade);
 	}
 
 	public void dinamiteClick() {
-		beginDragShopItem(dinamitePrefab, 2, userVO.itemDinamite);
+		beginDragShopItem(dinamitePrefab, StepVO.TYPE_DINAMITE, userVO.itemDinamite);
 	}
 
 	public void lifeClick() {
-		beginDragShopItem(lifePrefab, 3, userVO.itemIncLife);
+		beginDragShopItem(lifePrefab, StepVO.TYPE_INC_LIFE, userVO.itemIncLife);
 	}
 
 	private void beginDragShopItem(Transform prefab, int id, int count) {
@@ -442,12 +442,12 @@ public class Game : MonoBehaviour {
 			List<int> addedBombs = new List<int>();
 			// Id 3 is the medkit. It adds 14 life and destroys no bombs, so boomBombs and
 			// addedBombs stay empty.
-			if(dragging.id != 3) {
+			if(dragging.id != StepVO.TYPE_INC_LIFE) {
 				boomBombs = bomb.getShopItemBoomBomb(dragging.id);
 				grid.boomBombs(boomBombs, out addedBombs, null);
-				if(dragging.id == 1) {
+				if(dragging.id == StepVO.TYPE_GRENADE) {
 					userVO.itemGrenade--;
-				} else if(dragging.id == 2) {
+				} else if(dragging.id == StepVO.TYPE_DINAMITE) {
 					userVO.itemDinamite--;
 				}
 			} else {
