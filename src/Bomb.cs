@@ -199,7 +199,7 @@ public class Bomb : MonoBehaviour {
 		gameObject.renderer.enabled = false;
 		
 		Transform boomUI = Instantiate(grid.boomPrefab
-		               , new Vector3(gameObject.transform.position.x, gameObject.transform.position.y, gameObject.transform.position.z)
+		               , gameObject.transform.position
 		               , gameObject.transform.rotation) as Transform;
 		boomUI.parent = gameObject.transform;
 		StartCoroutine(animateDestroy(boomUI));

@@ -298,10 +298,9 @@ public class HTTPCommandCheckCompleteOffer : Command
 	{
 		UnityEngine.Debug.Log("response:"+text);
 		
-		String str =  text;
 		try {
 			
-			JSONObject responseObject = new JSONObject(str);
+			JSONObject responseObject = new JSONObject(text);
 			
 			onParseJSON(responseObject);
 
@@ -684,11 +683,9 @@ public abstract class BaseBackendSocketCommand : AsyncCommand
 	
 	private void parseResponse(String text)
 	{
-		String str = text;
-
 		try {
 			
-			JSONObject responseObject = new JSONObject(str);
+			JSONObject responseObject = new JSONObject(text);
 			
 			onReciveJSONParams(responseObject);
 			

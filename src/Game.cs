@@ -255,12 +255,10 @@ public class Game : MonoBehaviour {
 
 		// If the local board differs from the server's copy, the server's board is loaded in its
 		// place.
-		string strC = Utils.intArrayToStr(grid.saveToArray());
-		if(!strC.Equals(serverGridStr)) {
-			int[] gridArry = Utils.strToIntArray(serverGridStr);
+		if(!Utils.intArrayToStr(grid.saveToArray()).Equals(serverGridStr)) {
 			showHint("Ой, случайная флуктуация!");
 			grid.hide();
-			grid.loadFromArray(gridArry);
+			grid.loadFromArray(Utils.strToIntArray(serverGridStr));
 			grid.show();
 		}
 	}
@@ -292,7 +290,7 @@ public class Game : MonoBehaviour {
 			
 			// Shakes the opponent's matching shop button, with the index taken as type minus 1.
 			iTween.ShakeRotation(shopItemButtons[command.stepVO.type - 1].gameObject
-			                     , iTween.Hash(new object[] { "z", 10, "time", 1f, "easeType", "linear"}));
+			                     , iTween.Hash("z", 10, "time", 1f, "easeType", "linear"));
 		}
 
 		yield return new WaitForSeconds(Bomb.BOOM_ANIMATE_TIME);

@@ -34,10 +34,9 @@ public class ReciveVO
 	/// </summary>
 	public static ReciveVO createByMessage(string message)
 	{
-        string preProcessString = message;
 		try
 		{
-			JSONObject json = new JSONObject (preProcessString);
+			JSONObject json = new JSONObject (message);
 			int doId = Utils.getJsonInt (json, "do");
 			ReciveVO result = ReciveVO.createByDoId (doId);
 			if (result != null)
@@ -62,10 +61,9 @@ public class ReciveVO
 	/// </summary>
 	public static int getDoID (string message)
 	{
-        string preProcessString = message;
         try
         {
-            JSONObject json = new JSONObject(preProcessString);
+            JSONObject json = new JSONObject(message);
             return Utils.getJsonInt(json, "do");
         }
         catch (Exception e)

@@ -12,15 +12,14 @@ public class Utils
 	{
 		UTF8Encoding encoding = new UTF8Encoding();
 		byte[] bytes = encoding.GetBytes(strToEncrypt);
-		MD5CryptoServiceProvider mD5CryptoServiceProvider = new MD5CryptoServiceProvider();
-		byte[] array = mD5CryptoServiceProvider.ComputeHash(bytes);
+		MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
+		byte[] hash = md5.ComputeHash(bytes);
 		string text = string.Empty;
-		byte[] array2 = array;
-		for (int i = 0; i < array2.Length; i++)
+		for (int i = 0; i < hash.Length; i++)
 		{
 			// Each byte becomes two lowercase hex digits, e.g. 10 gives "0a", so 16 bytes give 32
 			// characters.
-			text += Convert.ToString(array2[i], 16).PadLeft(2, '0');
+			text += Convert.ToString(hash[i], 16).PadLeft(2, '0');
 		}
 		return text.PadLeft(32, '0');
 	}
@@ -81,7 +80,7 @@ public class Utils
 
 	public static Color createColor(int r, int g, int b, float a = 1f)
 	{
-		return new Color((float)r / 255f, (float)g / 255f, (float)b / 255f, a);
+		return new Color(r / 255f, g / 255f, b / 255f, a);
 	}
 
 	/// <summary>
